@@ -1,5 +1,5 @@
 #!/bin/bash
-# 安装缺少的Debian包，构建，启动MariaDB和站点（http://127.0.0.1:8080/）；可重复执行
+# 安装缺少的Debian包，构建，启动MariaDB和站点（http://127.0.0.1:8080/）
 set -e
 cd "$(dirname "$0")"
 root=$PWD/src

@@ -1,4 +1,4 @@
--- 创建项目页面所需的表和数据
+-- 创建项目页面的表和数据
 CREATE DATABASE wa CHARACTER SET utf8mb4;
 CREATE USER wa@localhost IDENTIFIED BY 'wa';
 GRANT ALL ON wa.* TO wa@localhost;
@@ -18,8 +18,8 @@ CREATE TABLE `User` (UserID INT PRIMARY KEY, Email TEXT, NickName TEXT);
 CREATE TABLE PageMaintenance (PageKey VARCHAR(100) PRIMARY KEY, Content TEXT);
 CREATE TABLE DataAuthorization (UserID INT, CategoryID TEXT);
 CREATE TABLE City (CityID INT PRIMARY KEY, CityName TEXT);
-INSERT INTO PageMaintenance VALUES ('PROJECT_CREATE_EDIT_BASEINFO_FAQ', '填写项目名称、目标金额、周期和地点。'),
+INSERT INTO PageMaintenance VALUES ('PROJECT_CREATE_EDIT_BASEINFO_FAQ', '填写名称、目标、周期和地点。'),
   ('PROJECT_CREATE_EDIT_DESCRIPTION_FAQ', '用文字和视频介绍项目。'), ('PROJECT_CREATE_EDIT_REWARD_FAQ', '为支持金额设置回报。'),
   ('PROJECT_CREATE_EDIT_EMAIL_FAQ', '支持者付款和取消时收到的邮件。'), ('PROJECT_CREATE_EDIT_FAQ_FAQ', '回答支持者常问的问题。'),
   ('PROJECT_CREATE_EDIT_AD_FAQ', '项目的宣传文字和图片。');
-INSERT INTO City VALUES (110100, '北京'), (310100, '上海'), (440100, '广州'), (330100, '杭州'), (510100, '成都');
+INSERT INTO City VALUES (110100, '北京'), (330100, '杭州');

@@ -5,9 +5,6 @@ using MySqlConnector;
 
 namespace QuasaLia.WADAL
 {
-    /// <summary>
-    /// 数据库访问，值以参数@p0、@p1…传入；连接在调用者的TransactionScope中打开
-    /// </summary>
     public static class DbHelper
     {
         static T Execute<T>(string sql, object[] args, Func<MySqlCommand, T> run)

@@ -82,7 +82,7 @@ public partial class CreateProject : WACommon.Web.BasePage
             {
                 UploadProjectPhoto();
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 QuasaLia.WACommon.Log.Logger.WriteErrorLog(ex);
                 Response.Write("{\"code\":\"error\"}");
@@ -176,6 +176,10 @@ public partial class CreateProject : WACommon.Web.BasePage
 
                 //更新验证码状态
                 ProjectCreationCode pcc = pccDAL.GetModel(Request["CreationCode"]);
+                if (pcc.IsUsed)
+                {
+                    throw new InvalidOperationException("创建码已使用");
+                }
                 pcc.IsUsed = true;
                 pccDAL.Update(pcc);
 
@@ -221,6 +225,7 @@ public partial class CreateProject : WACommon.Web.BasePage
         catch (Exception ex)
         {
             QuasaLia.WACommon.Log.Logger.WriteErrorLog(ex);
+            throw;
         }
     }
 
@@ -255,6 +260,10 @@ public partial class CreateProject : WACommon.Web.BasePage
     private void InitialProject()
     {
         ProjectCreationCode pcc = pccDAL.GetModel(Request["CreationCode"]);
+        if (pcc.IsUsed)
+        {
+            Response.Redirect("../Home/ErrorPage.aspx");
+        }
         ProjectProposal pp = proposalDAL.GetModel(pcc.ProposalID);
 
         Project newProject = new Project();

@@ -1,5 +1,5 @@
 #!/bin/bash
-# 启动站点，再用curl和mysql客户端检查三项工作：打开页面、上传项目照片、提交项目
+# 启动站点，用curl和mysql检查打开页面、上传照片、提交项目
 cd "$(dirname "$0")/.." && ./start.sh || exit 1
 U=http://127.0.0.1:8080/CreateProject.aspx?CreationCode; j=$(mktemp); pass=0; fail=0
 r=$RANDOM$$; me=$((r % 100000 + 100000)); ed=$((me + 1))
@@ -23,7 +23,7 @@ out=$(curl -s -b $j -F "__VIEWSTATE=$(vs ${r}A)" -F ProjectAvatar=@tests/photo.j
 ok "上传照片：回调和四种尺寸" "${out:0:35} $([ -s ${n}_Original.jpg ] && file -b ${n}{280X210,200X150,140X105,105X80}.jpg | grep -o '[0-9]*x[0-9]*, c')" \
     "<script>parent.callbackUpload({\"fil $(printf '%s, c\n' 280x210 200x150 140x105 105x80)"
 
-h=$(submit ${r}A "$(vs ${r}A)" '[{"title":"T1","answer":"A1","sequance":1},{"title":"T2","answer":"A2","sequance":2}]')
+v=$(vs ${r}A); h=$(submit ${r}A "$v" '[{"title":"T1","answer":"A1","sequance":1},{"title":"T2","answer":"A2","sequance":2}]')
 id=$(q "SELECT ProjectID FROM Project WHERE CreationCode='${r}A'")
 ok "提交项目：数据库、邮件、重定向" "$(q "SELECT ProjectName,Goal,DATEDIFF(DueDate,CreateTime),CityCode,CategoryID,UserID,Editor,Status,ADPhoto FROM Project WHERE ProjectID=$id;
     SELECT Amount,Description,Quantity FROM ProjectReward WHERE ProjectID=$id; SELECT Sequnce,QuestionTitle,Answer FROM ProjectFAQ WHERE ProjectID=$id;
@@ -39,6 +39,7 @@ t.jpg
 1 $me
 $me $ed UserProject Pending 小明 NULL 1
 1 /Account/Settings.aspx?tab=projectlist"
+ok "创建码已用：不能再打开或提交" "$(loc "$U=${r}A") $(submit ${r}A "$v" '') $(q "SELECT COUNT(*) FROM Project WHERE CreationCode='${r}A'")" "/Home/ErrorPage.aspx  1"
 
 submit ${r}B "$(vs ${r}B)" '' >/dev/null
 ok "FAQInfo为空：项目保存，没有FAQ" "$(q "SELECT COUNT(DISTINCT p.ProjectID),COUNT(f.ID) FROM Project p LEFT JOIN ProjectFAQ f USING(ProjectID) WHERE CreationCode='${r}B'")" "1 0"
