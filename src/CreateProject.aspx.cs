@@ -340,8 +340,7 @@ public partial class CreateProject : WACommon.Web.BasePage
     {
         this.CurrentProject.Description = Request["ProjectDesc"];
         this.CurrentProject.DetailDesc = Request["ProjectDescDetail"];
-        string vidocode = Request["VideoCode"];
-        this.CurrentProject.VideoCode = vidocode;
+        this.CurrentProject.VideoCode = Request["VideoCode"];
     }
 
     /// <summary>
