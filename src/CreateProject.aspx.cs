@@ -209,10 +209,10 @@ public partial class CreateProject : WACommon.Web.BasePage
                 var me = user.GetModel(CurrentUser.UserId);
 
                 BingoEmail mail = MailServer.Instance.CreateBingoEmail("no-reply");
-                System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress(me.Email, me.NickName);
+                System.Net.Mail.MailAddress to = new System.Net.Mail.MailAddress(me.Email, me.NickName);
                 try
                 {
-                    mail.Send(from, "ActionQ");
+                    mail.Send(to, "ActionQ");
                 }
                 catch (Exception ex)
                 {
